@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace mivara.net.Extensions
+{
+	public static class ListExtensions
+	{
+		/// <summary>
+		/// True for a null list as well as an empty one.
+		/// </summary>
+		public static bool IsNullOrEmpty<T>(this List<T> list)
+		{
+			return (list == null || !list.Any());
+		}
+
+		/// <summary>
+		/// Joins pairs as key=value with '&amp;', in dictionary enumeration order;
+		/// {"a":"1","b":"2"} gives "a=1&amp;b=2", and an empty dictionary gives "".
+		/// </summary>
+		public static string ToQueryString(this Dictionary<string, string> postData)
+		{
+			var result = postData.Select(x =>
+				string.Format("{0}={1}", x.Key, x.Value));
+			return string.Join("&", result);
+		}
+
+
+	}
+}

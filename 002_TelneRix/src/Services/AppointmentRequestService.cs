@@ -1,0 +1,69 @@
+using Plugin.Connectivity;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using TelneRix.Models;
+using TelneRix.DataObjects;
+using mivara.net.Models;
+using System.Linq.Expressions;
+
+namespace TelneRix.Services
+{
+    /// <summary>
+    /// Wraps the remote appointment-request calls; both methods need a network connection and
+    /// neither reads or writes local storage.
+    /// </summary>
+    public class AppointmentRequestService : ServiceBase<AppointmentRequestModel>, IAppointmentRequestService
+    {
+        public async Task<List<AppointmentRequestModel>> GetAppointmentRequests()
+        {
+            List<AppointmentRequestModel> appointmentRequestModels = new List<AppointmentRequestModel>();
+            // When offline this returns an empty list rather than throwing, so callers cannot tell
+            // "no connection" from "no requests".
+            if (CrossConnectivity.Current.IsConnected)
+            {
+                var requests = await MobileClient.GetAppointmentRequestsAsync();
+                foreach (mivara.net.Models.AppointmentRequest appointmentRequest in requests)
+                {
+                    // Only Id and Notes are copied from each remote record; the date, time slot,
+                    // status and cleaning flag are left at their defaults.
+                    AppointmentRequestModel appointmentRequestModel = new AppointmentRequestModel()
+                    {
+                        Id = appointmentRequest.Id,
+                        Notes = appointmentRequest.Notes
+
+                    };
+
+                    appointmentRequestModels.Add(appointmentRequestModel);
+                }
+
+            }
+
+            return appointmentRequestModels;
+        }
+
+        public async Task AddAppointmentRequest(AppointmentRequestModel appointmentRequestModel)
+        {
+            // Sending fails fast with a plain Exception when offline; nothing is queued for a
+            // later retry.
+            if (!CrossConnectivity.Current.IsConnected)
+            {
+                throw new Exception("No Network");
+            }
+
+            // The Id is not copied, so the remote record gets its own identity.
+            var appointmentRequest = new mivara.net.Models.AppointmentRequest()
+            {
+                AppointmentRequestStatusId = appointmentRequestModel.AppointmentRequestStatusId,
+                RequestedDate = appointmentRequestModel.RequestedDate,
+                PreferedTimeSlot = appointmentRequestModel.PreferedTimeSlot,
+                Notes = appointmentRequestModel.Notes,
+                UserId = appointmentRequestModel.UserId,
+                CleaningRequired = appointmentRequestModel.CleaningRequired,
+            };
+
+            await MobileClient.AddAppointmentRequestsAsync(appointmentRequest);
+
+        }
+    }
+}
