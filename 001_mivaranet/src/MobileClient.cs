@@ -15,8 +15,8 @@ namespace mivara.net
     public class MobileClient : IMobileClient
     {
         #region Variables
-        //the base url
-        private const string BaseUrl = "http://api.example:8086/";
+        //the base url - MIVARA_API_URL, when set, takes its place
+        private static readonly string BaseUrl = Environment.GetEnvironmentVariable("MIVARA_API_URL") ?? "http://api.example:8086/";
 
         //the httpclient
         private readonly HttpClient _httpClient;

@@ -24,6 +24,15 @@ namespace mivara.net.Extensions
 			return string.Join("&", result);
 		}
 
-
+		/// <summary>
+		/// Adds the pair only when the value is not null.
+		/// </summary>
+		public static void AddIfNotNull(this Dictionary<string, string> parameters, string key, object value)
+		{
+			if (value != null)
+			{
+				parameters.Add(key, value.ToString());
+			}
+		}
 	}
 }
