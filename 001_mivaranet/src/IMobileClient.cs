@@ -20,8 +20,8 @@ namespace mivara.net
         Task<ICollection<AppointmentRequest>> GetAppointmentRequestsAsync(int status, CancellationToken cancellationToken = default(CancellationToken));
 
         /// <summary>
-        /// With both defaults this call matches a zero-argument call, as does the parameterless
-        /// overload above; C# picks the parameterless one.
+        /// With both defaults this call matches a zero-argument call, as does the overload that
+        /// takes only a token, so such a call is ambiguous; pass a token to pick one.
         /// </summary>
         Task<ICollection<AppointmentRequest>> GetAppointmentRequestsAsync(string query = null, int? status = null, CancellationToken cancellationToken = default(CancellationToken));
 

@@ -3,9 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TelneRix.Models;
-using TelneRix.DataObjects;
 using mivara.net.Models;
 using System.Linq.Expressions;
+using System.Threading;
 
 namespace TelneRix.Services
 {
@@ -22,16 +22,18 @@ namespace TelneRix.Services
             // "no connection" from "no requests".
             if (CrossConnectivity.Current.IsConnected)
             {
-                var requests = await MobileClient.GetAppointmentRequestsAsync();
+                var requests = await MobileClient.GetAppointmentRequestsAsync(CancellationToken.None);
                 foreach (mivara.net.Models.AppointmentRequest appointmentRequest in requests)
                 {
-                    // Only Id and Notes are copied from each remote record; the date, time slot,
-                    // status and cleaning flag are left at their defaults.
                     AppointmentRequestModel appointmentRequestModel = new AppointmentRequestModel()
                     {
                         Id = appointmentRequest.Id,
-                        Notes = appointmentRequest.Notes
-
+                        RequestedDate = appointmentRequest.RequestedDate,
+                        PreferedTimeSlot = appointmentRequest.PreferedTimeSlot,
+                        UserId = appointmentRequest.UserId,
+                        AppointmentRequestStatusId = appointmentRequest.AppointmentRequestStatusId,
+                        Notes = appointmentRequest.Notes,
+                        CleaningRequired = appointmentRequest.CleaningRequired
                     };
 
                     appointmentRequestModels.Add(appointmentRequestModel);

@@ -74,8 +74,7 @@ namespace TelneRix.Services
 
         public async Task<List<NotificationModel>> GetLocalNotificationsForEquipmentAsync(int externalEquipmentId)
         {
-            // Trims before filtering, so alerts for this equipment can be removed when other
-            // equipment has newer ones.
+            // Trims before filtering; each equipment keeps its own newest five.
             await DeleteOldNotificationsForEquipment();
             // Filters in memory after loading the whole table.
             return (await GetAllAsync()).Where(p => p.ExternalEquipmentId == externalEquipmentId).ToList();
@@ -124,15 +123,13 @@ namespace TelneRix.Services
         public async Task DeleteOldNotificationsForEquipment()
         {
             var localCustomerNotificationsForEquipment = await GetAllAsync();
-            // All equipment alerts share one cap of five, across every piece of equipment, not
-            // five per equipment id.
-            localCustomerNotificationsForEquipment = localCustomerNotificationsForEquipment.Where(p => p.ExternalEquipmentId.HasValue).ToList();
-            if (localCustomerNotificationsForEquipment.Count > 5)
+            // Five per equipment id, so one equipment's newer alerts never push out another's.
+            foreach (var equipmentNotifications in localCustomerNotificationsForEquipment.Where(p => p.ExternalEquipmentId.HasValue).GroupBy(p => p.ExternalEquipmentId))
             {
-                localCustomerNotificationsForEquipment = localCustomerNotificationsForEquipment.OrderByDescending(p => p.DateTimeAdded).ToList();
-                for (int i = 5; i < localCustomerNotificationsForEquipment.Count; i++)
+                var notifications = equipmentNotifications.OrderByDescending(p => p.DateTimeAdded).ToList();
+                for (int i = 5; i < notifications.Count; i++)
                 {
-                    await DeleteAsync(localCustomerNotificationsForEquipment[i]);
+                    await DeleteAsync(notifications[i]);
                 }
             }
         }

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
 using TelneRix.Models;
-using SQLite.Net.Async;
+using SQLite;
 
 namespace TelneRix.Services
 {

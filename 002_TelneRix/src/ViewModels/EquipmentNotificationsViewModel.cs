@@ -394,11 +394,11 @@ namespace TelneRix.ViewModels
             UserModel user;
             try
             {
-                // If the current user cannot be read this returns early, and IsBusy stays true.
                 user = await _userService.GetCurrentUserAsync();
             }
             catch (Exception)
             {
+                IsBusy = false;
                 return;
             }
 

@@ -3,7 +3,7 @@ using GalaSoft.MvvmLight.Messaging;
 using mivara.net;
 using TelneRix.Helpers;
 using TelneRix.Services;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Xamarin.Forms;
 
 
@@ -23,7 +23,7 @@ namespace TelneRix.ViewModels
         {
             // Points ServiceLocator at SimpleIoc so the getters below and SimpleIoc.Default
             // resolve from the same container.
-            ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+            ServiceLocator.SetLocatorProvider(() => new SimpleIocServiceLocator());
 
             SimpleIoc.Default.Register<ISqLiteBaseService, SqLiteBaseService>();
 			SimpleIoc.Default.Register<IMobileClient, MobileClient>();

@@ -1,6 +1,5 @@
 using TelneRix.Models;
 using GalaSoft.MvvmLight.Ioc;
-using TelneRix.Controls;
 using System;
 using System.Collections.Generic;
 using GalaSoft.MvvmLight.Messaging;

@@ -1,19 +1,19 @@
 using System;
+using TelneRix.ViewModels;
 using Xamarin.Forms;
 
 namespace TelneRix.Views
 {
     public partial class RequestAppointmentView : ContentPage
     {
-        /// <summary>
-        /// Local to this page; nothing shown passes it to the view model.
-        /// </summary>
+        private readonly RequestAppointmentViewModel _viewModel;
+
         private bool _cleaningRequired;
 
         public RequestAppointmentView()
         {
             InitializeComponent();
-            BindingContext = App.Locator.RequestAppointment;
+            BindingContext = _viewModel = App.Locator.RequestAppointment;
         }
 
         #region Bindings
@@ -25,6 +25,7 @@ namespace TelneRix.Views
             {
                 if (_cleaningRequired == value) return;
                 _cleaningRequired = value;
+                _viewModel.CleaningRequired = value;
                 OnPropertyChanged(nameof(CleaningRequired));
             }
         }
@@ -51,10 +52,11 @@ namespace TelneRix.Views
 
         /// <summary>
         /// The four time slot handlers act as a radio group: each checks its own image and unchecks
-        /// the other three. Only the images change; the chosen slot is not stored in any field.
+        /// the other three, and passes the chosen slot to the view model.
         /// </summary>
         private void CheckFirstTimeSlot(object sender, EventArgs e)
-        {            
+        {
+            _viewModel.PreferedTimeSlot = "First";
             firstTimeSlotImage.Source = "Checked.png";
             amTimeSlotImage.Source = "Unchecked.png";
             pmTimeSlotImage.Source = "Unchecked.png";
@@ -63,6 +65,7 @@ namespace TelneRix.Views
 
         private void CheckAMTimeSlot(object sender, EventArgs e)
         {
+            _viewModel.PreferedTimeSlot = "AM";
             firstTimeSlotImage.Source = "Unchecked.png";
             amTimeSlotImage.Source = "Checked.png";
             pmTimeSlotImage.Source = "Unchecked.png";
@@ -71,6 +74,7 @@ namespace TelneRix.Views
 
         private void CheckPMTimeSlot(object sender, EventArgs e)
         {
+            _viewModel.PreferedTimeSlot = "PM";
             firstTimeSlotImage.Source = "Unchecked.png";
             amTimeSlotImage.Source = "Unchecked.png";
             pmTimeSlotImage.Source = "Checked.png";
@@ -79,6 +83,7 @@ namespace TelneRix.Views
 
         private void CheckAnyTimeSlot(object sender, EventArgs e)
         {
+            _viewModel.PreferedTimeSlot = "Any";
             firstTimeSlotImage.Source = "Unchecked.png";
             amTimeSlotImage.Source = "Unchecked.png";
             pmTimeSlotImage.Source = "Unchecked.png";

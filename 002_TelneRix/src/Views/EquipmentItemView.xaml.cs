@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace TelneRix.Views
+{
+    public partial class EquipmentItemView : ContentView
+    {
+        public EquipmentItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

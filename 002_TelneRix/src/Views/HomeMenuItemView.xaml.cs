@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace TelneRix.Views
+{
+    public partial class HomeMenuItemView : ContentView
+    {
+        public HomeMenuItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

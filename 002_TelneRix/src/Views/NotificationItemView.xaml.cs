@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace TelneRix.Views
+{
+    public partial class NotificationItemView : ContentView
+    {
+        public NotificationItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}
