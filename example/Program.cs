@@ -1,0 +1,66 @@
+// Does the host's part for the Android head: launches MainActivity as Android would, then prints
+// the page the app shows each time it changes, until Enter is pressed or input ends.
+using System;
+using System.Collections;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Android.App;
+using TelneRix.Droid;
+using TelneRix.Models;
+using Xamarin.Forms;
+
+var activity = Activity.Launch<MainActivity>();
+var home = (MasterDetailPage)Application.Current.MainPage;
+var shown = "";
+
+using var timer = new Timer(_ =>
+{
+    var text = new StringBuilder();
+    Describe(home.Master, text);
+    var page = home.Navigation.ModalStack.LastOrDefault() ?? ((NavigationPage)home.Detail).CurrentPage;
+    Describe(page, text);
+    if (text.ToString() != shown)
+    {
+        shown = text.ToString();
+        Console.WriteLine(shown);
+    }
+}, null, 0, 250);
+
+Console.ReadLine();
+
+static void Describe(Element element, StringBuilder text)
+{
+    switch (element)
+    {
+        case Page page when page.Title != null:
+            text.AppendLine($"== {page.Title} ({page.GetType().Name})");
+            break;
+        case Label label when label.IsVisible && !string.IsNullOrWhiteSpace(label.Text):
+            text.AppendLine("  " + label.Text.Trim());
+            break;
+        case Button button:
+            text.AppendLine($"  [{button.Text}]");
+            break;
+        case Entry entry:
+            text.AppendLine($"  {entry.Placeholder}: {(entry.IsPassword ? "" : entry.Text)}");
+            break;
+        case ListView list:
+            foreach (var item in list.ItemsSource ?? new object[0])
+            {
+                text.AppendLine("  - " + item switch
+                {
+                    HomeMenuItem menuItem => menuItem.Title,
+                    EquipmentModel equipment => $"{equipment.Make} {equipment.Model} {equipment.Type}",
+                    NotificationModel notification => notification.AlertMessage + (notification.Read ? "" : " (new)"),
+                    _ => item.ToString()
+                });
+            }
+            break;
+    }
+
+    foreach (var child in ((IElementController)element).LogicalChildren)
+    {
+        Describe(child, text);
+    }
+}
