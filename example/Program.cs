@@ -1,5 +1,6 @@
 // Does the host's part for the Android head: launches MainActivity as Android would, then prints
-// the page the app shows each time it changes, until Enter is pressed or input ends.
+// what the app shows (the menu, the detail page and any page on top of it) each time it changes,
+// until Enter is pressed or input ends.
 using System;
 using System.Collections;
 using System.Linq;
@@ -8,24 +9,29 @@ using System.Threading;
 using Android.App;
 using TelneRix.Droid;
 using TelneRix.Models;
+using TelneRix.Views;
 using Xamarin.Forms;
 
-var activity = Activity.Launch<MainActivity>();
-var home = (MasterDetailPage)Application.Current.MainPage;
+Activity.Launch<MainActivity>();
+var home = (HomeView)Application.Current.MainPage;
 var shown = "";
 
-using var timer = new Timer(_ =>
+// The pages are read on the app's main thread, where they change.
+using var timer = new Timer(_ => Device.BeginInvokeOnMainThread(() =>
 {
     var text = new StringBuilder();
     Describe(home.Master, text);
-    var page = home.Navigation.ModalStack.LastOrDefault() ?? ((NavigationPage)home.Detail).CurrentPage;
-    Describe(page, text);
+    Describe(((NavigationPage)home.Detail).CurrentPage, text);
+    if (home.Navigation.ModalStack.Count > 0)
+    {
+        Describe(home.Navigation.ModalStack.Last(), text);
+    }
     if (text.ToString() != shown)
     {
         shown = text.ToString();
         Console.WriteLine(shown);
     }
-}, null, 0, 250);
+}), null, 0, 250);
 
 Console.ReadLine();
 

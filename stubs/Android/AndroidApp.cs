@@ -1,8 +1,12 @@
 // Stand-in for the parts of Xamarin.Android (Mono.Android) that the Android head calls or
 // overrides. There is no device: an activity is launched by the host program as Android would
-// launch it, and the app's manifest is read from AndroidManifest.xml beside the program.
+// launch it, on the app's main thread, and the app's manifest is read from AndroidManifest.xml
+// beside the program.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using System.Xml.Linq;
 using Android.Content;
 using Android.Content.PM;
@@ -17,8 +21,12 @@ namespace Android.App
         /// </summary>
         public static T Launch<T>() where T : Activity, new()
         {
-            var activity = new T();
-            activity.OnCreate(null);
+            T activity = null;
+            Looper.MainLooper.Send(_ =>
+            {
+                activity = new T();
+                activity.OnCreate(null);
+            }, null);
             return activity;
         }
 
@@ -27,7 +35,7 @@ namespace Android.App
         /// </summary>
         public void PerformResume()
         {
-            OnResume();
+            Looper.MainLooper.Send(_ => OnResume(), null);
         }
 
         /// <summary>
@@ -35,7 +43,7 @@ namespace Android.App
         /// </summary>
         public void PerformPause()
         {
-            OnPause();
+            Looper.MainLooper.Send(_ => OnPause(), null);
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
@@ -130,6 +138,67 @@ namespace Android.OS
 {
     public class Bundle
     {
+    }
+
+    /// <summary>
+    /// The app's main thread, which runs what is posted to it one at a time, and is the
+    /// synchronization context that the app's awaits come back to.
+    /// </summary>
+    public sealed class Looper : SynchronizationContext
+    {
+        private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+        private readonly Thread _thread;
+
+        public static Looper MainLooper { get; } = new Looper();
+
+        private Looper()
+        {
+            _thread = new Thread(() =>
+            {
+                SetSynchronizationContext(this);
+                foreach (var action in _queue.GetConsumingEnumerable())
+                {
+                    // An exception escaping here ends the process, as it ends an Android app.
+                    action();
+                }
+            }) { IsBackground = true, Name = "main" };
+            _thread.Start();
+        }
+
+        public bool IsCurrentThread => Thread.CurrentThread == _thread;
+
+        public override void Post(SendOrPostCallback callback, object state)
+        {
+            _queue.Add(() => callback(state));
+        }
+
+        public override void Send(SendOrPostCallback callback, object state)
+        {
+            if (IsCurrentThread)
+            {
+                callback(state);
+                return;
+            }
+
+            ExceptionDispatchInfo error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(_ =>
+                {
+                    try
+                    {
+                        callback(state);
+                    }
+                    catch (Exception exception)
+                    {
+                        error = ExceptionDispatchInfo.Capture(exception);
+                    }
+                    done.Set();
+                }, null);
+                done.Wait();
+            }
+            error?.Throw();
+        }
     }
 
     public static class Build

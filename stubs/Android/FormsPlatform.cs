@@ -25,16 +25,23 @@ namespace Xamarin.Forms
 
         private class AndroidPlatformServices : IPlatformServices
         {
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => !global::Android.OS.Looper.MainLooper.IsCurrentThread;
 
             public string RuntimePlatform => Device.Android;
 
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-            // There is one thread for the UI here, the caller's, so main-thread calls run at once.
+            // Runs at once on the main thread, and is posted to it from any other.
             public void BeginInvokeOnMainThread(Action action)
             {
-                action();
+                if (IsInvokeRequired)
+                {
+                    global::Android.OS.Looper.MainLooper.Post(_ => action(), null);
+                }
+                else
+                {
+                    action();
+                }
             }
 
             public Assembly[] GetAssemblies()
@@ -67,13 +74,13 @@ namespace Xamarin.Forms
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;
-                timer = new Timer(_ =>
+                timer = new Timer(_ => BeginInvokeOnMainThread(() =>
                 {
                     if (!callback())
                     {
                         timer.Dispose();
                     }
-                }, null, interval, interval);
+                }), null, interval, interval);
             }
 
             public Ticker CreateTicker() => throw new NotSupportedException("No renderer: nothing animates.");

@@ -6,11 +6,14 @@ using System.Threading.Tasks;
 using mivara.net.Models;
 using TelneRix.Models;
 using Plugin.Connectivity;
+using TelneRix.Helpers;
 
 namespace TelneRix.Services
 {
     public class NotificationService : ServiceBase<NotificationModel>, INotificationService
     {
+        private readonly AsyncLock _upsertLock = new AsyncLock();
+
         #region Server
         public async Task GetNotifications()
         {
@@ -86,19 +89,24 @@ namespace TelneRix.Services
 
         public async Task CreateNotificationAsync(NotificationModel notificationModel)
         {
-            // Upsert keyed on the server Id, so downloading the same alert twice updates one row
-            // instead of adding a duplicate.
-            NotificationModel model = await GetAsync(x => x.Id == notificationModel.Id);
-            if (model == null)
+            // Downloads overlap when the worksheet and the equipment page reload together, so the
+            // lookup and the write are taken as one step.
+            using (await _upsertLock.LockAsync())
             {
-                await CreateAsync(notificationModel);
-            }
-            else
-            {
-                // Keeps the read flag from the stored copy, because the server record carries none
-                // and would otherwise reset it on every download.
-                notificationModel.Read = model.Read;
-                await UpdateAsync(notificationModel);
+                // Upsert keyed on the server Id, so downloading the same alert twice updates one
+                // row instead of adding a duplicate.
+                NotificationModel model = await GetAsync(x => x.Id == notificationModel.Id);
+                if (model == null)
+                {
+                    await CreateAsync(notificationModel);
+                }
+                else
+                {
+                    // Keeps the read flag from the stored copy, because the server record carries
+                    // none and would otherwise reset it on every download.
+                    notificationModel.Read = model.Read;
+                    await UpdateAsync(notificationModel);
+                }
             }
         }
 
