@@ -107,6 +107,14 @@ namespace TelneRix.Tests
             await Until(() => Modal is LoginView);
         }
 
+        // The Remove button on the alert's row, as the list builds the row.
+        private static void ClickRemove(Xamarin.Forms.ListView list, NotificationModel alert)
+        {
+            var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            var row = (ViewCell)templated[templated.GetGlobalIndexOfItem(alert)];
+            ((StackLayout)row.View.LogicalChildren[0]).Children.OfType<Button>().Single().SendClicked();
+        }
+
         private static async Task<MobileClient> Server()
         {
             var client = new MobileClient();
@@ -261,7 +269,7 @@ namespace TelneRix.Tests
         {
             await SignedIn();
             var alert = Worksheet.Notifications.Last();
-            await OnMain(() => Worksheet.RemoveNotificationCommand.Execute(alert));
+            await OnMain(() => ClickRemove(WorksheetPage.FindByName<Xamarin.Forms.ListView>("notificationListView"), alert));
             await Until(() => !Worksheet.Notifications.Contains(alert));
             Assert.Null(await Db.FindAsync<NotificationModel>(alert.Id));
             var server = await Server();
@@ -269,7 +277,7 @@ namespace TelneRix.Tests
 
             var viewModel = await OpenEquipment(240012);
             var equipmentAlert = viewModel.Notifications.Last();
-            await OnMain(() => viewModel.RemoveNotificationCommand.Execute(equipmentAlert));
+            await OnMain(() => ClickRemove(Detail.CurrentPage.FindByName<Xamarin.Forms.ListView>("notificationListView"), equipmentAlert));
             await Until(() => !viewModel.Notifications.Contains(equipmentAlert));
             Assert.DoesNotContain(await server.GetUserNotificationsAsync(), n => n.Id == equipmentAlert.Id);
         }
