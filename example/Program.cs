@@ -2,7 +2,6 @@
 // what the app shows (the menu, the detail page and any page on top of it) each time it changes,
 // until Enter is pressed or input ends.
 using System;
-using System.Collections;
 using System.Linq;
 using System.Text;
 using System.Threading;
