@@ -1,6 +1,6 @@
 // Does the host's part for the Android head: launches MainActivity as Android would, then prints
 // what the app shows (the menu, the detail page and any page on top of it) each time it changes,
-// until Enter is pressed or input ends.
+// until an empty line is entered or input ends.
 using System;
 using System.Linq;
 using System.Text;
@@ -32,7 +32,21 @@ using var timer = new Timer(_ => Device.BeginInvokeOnMainThread(() =>
     }
 }), null, 0, 250);
 
-Console.ReadLine();
+// While the login page is shown, two lines typed are its user name and password.
+string username;
+while (!string.IsNullOrEmpty(username = Console.ReadLine()))
+{
+    var password = Console.ReadLine();
+    Device.BeginInvokeOnMainThread(() =>
+    {
+        if (home.Navigation.ModalStack.LastOrDefault() is LoginView login)
+        {
+            login.FindByName<Entry>("usernameEntry").Text = username;
+            login.FindByName<Entry>("passwordEntry").Text = password;
+            login.FindByName<Button>("logInButton").SendClicked();
+        }
+    });
+}
 
 static void Describe(Element element, StringBuilder text)
 {

@@ -17,10 +17,12 @@ namespace Android.App
     public class Activity : Context
     {
         /// <summary>
-        /// Launches an activity as Android does: it is created and then given OnCreate.
+        /// Launches an activity as Android does: the app's personal folder exists, then the
+        /// activity is created and given OnCreate.
         /// </summary>
         public static T Launch<T>() where T : Activity, new()
         {
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
             T activity = null;
             Looper.MainLooper.Send(_ =>
             {
