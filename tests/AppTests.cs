@@ -400,6 +400,10 @@ namespace TelneRix.Tests
             Assert.Equal(new[] { 240012, 240015 }, (await equipment.GetEquipmentTest()).Select(e => e.ExternalEquipmentId));
             // Matched on ExternalEquipmentId, so the test records replace the downloaded ones.
             Assert.Equal(new[] { "Test Make 1", "Test Make 2" }, (await equipment.GetLocalEquipmentAsync()).OrderBy(e => e.ExternalEquipmentId).Select(e => e.Make));
+
+            // As on first launch: the table is missing and is read as soon as the service is built.
+            await Db.DropTableAsync<AppointmentRequestModel>();
+            Assert.Empty(await new SqLiteBaseService().SqLiteAsyncConnection.Table<AppointmentRequestModel>().ToListAsync());
         }
     }
 }

@@ -51,11 +51,13 @@ namespace TelneRix.Tests
             Assert.True(added.Id > 7);
             Assert.Equal((2, 1, "PM", true), (added.UserId, added.AppointmentRequestStatusId, added.PreferedTimeSlot, added.CleaningRequired));
 
-            added.Notes = "Noisy pump, seen to";
+            added.Notes = "Noisy pump+fan, seen to";
             added.AppointmentRequestStatusId = 3;
             await client.UpdateAppointmentRequestsAsync(added.Id, added);
             var reread = await client.GetAppointmentRequestAsync(added.Id);
-            Assert.Equal(("Noisy pump, seen to", 3), (reread.Notes, reread.AppointmentRequestStatusId));
+            Assert.Equal(("Noisy pump+fan, seen to", 3), (reread.Notes, reread.AppointmentRequestStatusId));
+            Assert.Equal(new[] { added.Id }, Ids(await client.GetAppointmentRequestsAsync("pump+fan", CancellationToken.None), r => r.Id));
+            await Assert.ThrowsAsync<MobileException>(() => client.UpdateAppointmentRequestsAsync(1, added));
 
             Assert.True(await client.DeleteAppointmentRequestsAsync(added.Id));
             Assert.DoesNotContain(await client.GetAppointmentRequestsAsync(CancellationToken.None), r => r.Id == added.Id);
@@ -104,6 +106,7 @@ namespace TelneRix.Tests
             user.AndroidNotificationId = "android-bob-new";
             await client.UpdateUserAsync(2, user);
             Assert.Equal("android-bob-new", (await client.GetUserAsync()).AndroidNotificationId);
+            await Assert.ThrowsAsync<MobileException>(() => client.UpdateUserAsync(1, user));
         }
 
         [Fact]
@@ -113,6 +116,7 @@ namespace TelneRix.Tests
             var identity = Assert.Single(await client.GetIdentityUsersAsync());
             Assert.Equal(("c3c0ffee-0003-4d2b-9e6a-5f1b2c3d4e03", "carol@example.com"), (identity.Id, identity.Username));
 
+            await Assert.ThrowsAsync<MobileException>(() => client.UpdateIdentityUserPasswordAsync("b2c0ffee-0002-4d2b-9e6a-5f1b2c3d4e02", "NewCarol#456"));
             await client.UpdateIdentityUserPasswordAsync(identity.Id, "NewCarol#456");
             await Assert.ThrowsAsync<MobileException>(() => SignIn("carol@example.com", "Carol#123"));
             Assert.NotNull(await (await SignIn("carol@example.com", "NewCarol#456")).GetUserAsync());
@@ -123,7 +127,7 @@ namespace TelneRix.Tests
         {
             var client = new MobileClient();
             var wrong = await Assert.ThrowsAsync<MobileException>(() => client.AuthenticateUserAsync(Alice, "wrong"));
-            Assert.Equal((HttpStatusCode.BadRequest, "The user name or password is incorrect."), (wrong.StatusCode, wrong.Message));
+            Assert.Equal((HttpStatusCode.BadRequest, "The user name or password is incorrect."), (wrong.StatusCode, ((Exception)wrong).Message));
 
             await Assert.ThrowsAsync<ArgumentNullException>(() => client.AuthenticateUserAsync("", AlicePassword));
             await Assert.ThrowsAsync<ArgumentNullException>(() => client.AuthenticateUserAsync(Alice, ""));

@@ -340,6 +340,8 @@ namespace mivara.net
             var url = CreateUrl(method, options);
 
             var response = await _httpClient.PutAsync(url, new FormUrlEncodedContent(postData), cancellationToken);
+
+            await HandleResponse<object>(response);
         }
 
         /// <summary>
@@ -353,6 +355,8 @@ namespace mivara.net
             var json = JsonConvert.SerializeObject(postData);
 
             var response = await _httpClient.PutAsync(url, new StringContent(json, Encoding.UTF8, "application/json"), cancellationToken);
+
+            await HandleResponse<object>(response);
         }
 
         
@@ -403,7 +407,15 @@ namespace mivara.net
                 return deserializedResponse;
             }
 
-            var err = JsonConvert.DeserializeObject<ErrorResponse>(responseString);
+            ErrorResponse err = null;
+            try
+            {
+                err = JsonConvert.DeserializeObject<ErrorResponse>(responseString);
+            }
+            catch (JsonException)
+            {
+                // Not JSON, such as an HTML error page: the body itself is the message
+            }
             var exception = new MobileException(response.StatusCode, err != null ? err.Message : responseString);
 
             throw exception;

@@ -8,13 +8,13 @@ namespace mivara.net
         public HttpStatusCode StatusCode { get; set; }
 
         /// <summary>
-        /// Hides Exception.Message, so code holding an Exception reference sees the base message
-        /// instead.
+        /// Hides Exception.Message; the server's error text is passed to the base as well, so both
+        /// give it.
         /// </summary>
         public new string Message { get; set; }
 
 
-        public MobileException(HttpStatusCode statusCode, string error)
+        public MobileException(HttpStatusCode statusCode, string error) : base(error)
         {
             StatusCode = statusCode;
             Message = error;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -14,13 +15,13 @@ namespace mivara.net.Extensions
 		}
 
 		/// <summary>
-		/// Joins pairs as key=value with '&amp;', in dictionary enumeration order;
+		/// Joins URL-encoded pairs as key=value with '&amp;', in dictionary enumeration order;
 		/// {"a":"1","b":"2"} gives "a=1&amp;b=2", and an empty dictionary gives "".
 		/// </summary>
 		public static string ToQueryString(this Dictionary<string, string> postData)
 		{
 			var result = postData.Select(x =>
-				string.Format("{0}={1}", x.Key, x.Value));
+				string.Format("{0}={1}", Uri.EscapeDataString(x.Key), Uri.EscapeDataString(x.Value)));
 			return string.Join("&", result);
 		}
 

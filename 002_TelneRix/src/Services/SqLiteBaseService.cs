@@ -18,9 +18,10 @@ namespace TelneRix.Services
         public SqLiteBaseService()
         {
             SqLiteService = SimpleIoc.Default.GetInstance<ISqLiteService>();
-            // Starts table creation without awaiting it, so the connection and tables may not be
-            // ready when the constructor returns.
-            Initialization = Initialize();
+            // Creates the tables off the main thread and waits, so they are ready when the
+            // constructor returns and a failure is thrown here.
+            Initialization = Task.Run(Initialize);
+            Initialization.GetAwaiter().GetResult();
         }
 
         private async Task Initialize()

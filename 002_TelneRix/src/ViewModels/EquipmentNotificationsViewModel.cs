@@ -225,6 +225,7 @@ namespace TelneRix.ViewModels
             // A tap that arrives while a page is loading is dropped, not queued.
             if (!LoadingPage)
             {
+                LoadingPage = true;
                 // The alert is marked read and saved before navigating, and the copy held by the
                 // worksheet view model is updated too so both lists agree.
                 if (!notification.Read)
@@ -243,7 +244,6 @@ namespace TelneRix.ViewModels
                     }
                 }
 
-                LoadingPage = true;
                 // The message is sent before the page is pushed so the notification view model
                 // already has its text when the page appears.
                 _messenger.Send(notification, "SelectedNotification");
@@ -367,8 +367,8 @@ namespace TelneRix.ViewModels
 
         private async Task RemoveBannerNofitication()
         {
-            // Leaves a fetch-failure banner showing even after the network comes back, until a
-            // later fetch succeeds and clears the flag.
+            // Leaves a fetch-failure banner showing even after the network comes back, until the
+            // next fetch clears the flag.
             if (_notificationError)
             {
                 return;
@@ -444,11 +444,10 @@ namespace TelneRix.ViewModels
         {
             IsBusy = true;
 
-            await RemoveBannerNofitication();
-
-            // Reset before the fetch so a banner from an earlier failure can be cleared by a
-            // success.
+            // Reset before the fetch so a banner from an earlier failure is cleared here.
             _notificationError = false;
+
+            await RemoveBannerNofitication();
             var bannerText = string.Empty;
 
             if (SelectedEquipment != null)

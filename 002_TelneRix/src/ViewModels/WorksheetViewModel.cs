@@ -182,13 +182,13 @@ namespace TelneRix.ViewModels
                 return;
             }
 
+            LoadingPage = true;
             if (!notification.Read)
             {
                 notification.Read = true;
                 await _notificationService.UpdateNotificationAsync(notification);
             }
 
-            LoadingPage = true;
             _messenger.Send(notification, "SelectedNotification");
             await App.Navigation.PushAsync(new NotificationView());
             LoadingPage = false;
@@ -278,7 +278,7 @@ namespace TelneRix.ViewModels
 
         private async Task RemoveBannerNofitication()
         {
-            // A fetch-failure banner stays until a later fetch succeeds.
+            // A fetch-failure banner stays until the next fetch clears the flag.
             if (_dataError)
             {
                 return;
@@ -326,8 +326,8 @@ namespace TelneRix.ViewModels
 
         private async Task GetData()
         {
-            await RemoveBannerNofitication();
             _dataError = false;
+            await RemoveBannerNofitication();
 
             try
             {
