@@ -233,13 +233,13 @@ namespace TelneRix.ViewModels
                     notification.Read = true;
                     await _notificationService.UpdateNotificationAsync(notification);
 
-                    var loaded = SimpleIoc.Default.GetInstance<WorksheetViewModel>();
-                    if (loaded != null)
+                    var worksheet = SimpleIoc.Default.GetInstance<WorksheetViewModel>();
+                    if (worksheet != null)
                     {
-                        var loadedNotification = loaded.Notifications.FirstOrDefault(p => p.Id == notification.Id);
-                        if (loadedNotification != null)
+                        var worksheetNotification = worksheet.Notifications.FirstOrDefault(p => p.Id == notification.Id);
+                        if (worksheetNotification != null)
                         {
-                            loadedNotification.Read = true;
+                            worksheetNotification.Read = true;
                         }
                     }
                 }
@@ -267,13 +267,13 @@ namespace TelneRix.ViewModels
 
             Notifications.Remove(notification);
 
-            var loaded = SimpleIoc.Default.GetInstance<WorksheetViewModel>();
-            if (loaded != null)
+            var worksheet = SimpleIoc.Default.GetInstance<WorksheetViewModel>();
+            if (worksheet != null)
             {
-                var loadedNotification = loaded.Notifications.FirstOrDefault(p => p.Id == notification.Id);
-                if (loadedNotification != null)
+                var worksheetNotification = worksheet.Notifications.FirstOrDefault(p => p.Id == notification.Id);
+                if (worksheetNotification != null)
                 {
-                    loaded.Notifications.Remove(loadedNotification);
+                    worksheet.Notifications.Remove(worksheetNotification);
                 }
             }
         }
@@ -339,33 +339,33 @@ namespace TelneRix.ViewModels
         {
             await InitialiseMessenger();
             await InitialiseCommands();
-            CrossConnectivity.Current.ConnectivityChanged += _networkService_StatusChanged;
+            CrossConnectivity.Current.ConnectivityChanged += Connectivity_ConnectivityChanged;
         }
 
         /// <summary>
         /// Async void because it is an event handler; an exception escaping here is not observed by
         /// any caller.
         /// </summary>
-        private async void _networkService_StatusChanged(object sender, EventArgs e)
+        private async void Connectivity_ConnectivityChanged(object sender, EventArgs e)
         {
             if (CrossConnectivity.Current.IsConnected)
             {
-                await RemoveBannerNofitication();
+                await RemoveBannerNotification();
                 await ReloadData();
             }
             else
             {
-                await DisplayBannerNofitication("No Network.");
+                await DisplayBannerNotification("No Network.");
             }
         }
 
-        private async Task DisplayBannerNofitication(string bannerText)
+        private async Task DisplayBannerNotification(string bannerText)
         {
             ShowNotificationBanner = true;
             BannerText = bannerText;
         }
 
-        private async Task RemoveBannerNofitication()
+        private async Task RemoveBannerNotification()
         {
             // Leaves a fetch-failure banner showing even after the network comes back, until the
             // next fetch clears the flag.
@@ -386,7 +386,7 @@ namespace TelneRix.ViewModels
         private async Task AuthenticateUser()
         {
             IsBusy = true;
-            await RemoveBannerNofitication();
+            await RemoveBannerNotification();
 
             var error = false;
             var bannerText = string.Empty;
@@ -434,7 +434,7 @@ namespace TelneRix.ViewModels
 
             if (error)
             {
-                await DisplayBannerNofitication(bannerText);
+                await DisplayBannerNotification(bannerText);
             }
 
             IsBusy = false;
@@ -447,7 +447,7 @@ namespace TelneRix.ViewModels
             // Reset before the fetch so a banner from an earlier failure is cleared here.
             _notificationError = false;
 
-            await RemoveBannerNofitication();
+            await RemoveBannerNotification();
             var bannerText = string.Empty;
 
             if (SelectedEquipment != null)
@@ -479,7 +479,7 @@ namespace TelneRix.ViewModels
 
             if (_notificationError)
             {
-                await DisplayBannerNofitication(bannerText);
+                await DisplayBannerNotification(bannerText);
             }
 
             IsBusy = false;

@@ -137,7 +137,7 @@ namespace TelneRix.ViewModels
             RemoveNotificationCommand = new Command<NotificationModel>(async notification => await RemoveNotification(notification));
 
             InitialiseMessenger();
-            CrossConnectivity.Current.ConnectivityChanged += _networkService_StatusChanged;
+            CrossConnectivity.Current.ConnectivityChanged += Connectivity_ConnectivityChanged;
         }
 
         #endregion
@@ -207,16 +207,16 @@ namespace TelneRix.ViewModels
             Notifications.Remove(notification);
         }
 
-        private async void _networkService_StatusChanged(object sender, EventArgs e)
+        private async void Connectivity_ConnectivityChanged(object sender, EventArgs e)
         {
             if (CrossConnectivity.Current.IsConnected)
             {
-                await RemoveBannerNofitication();
+                await RemoveBannerNotification();
                 await ReloadData();
             }
             else
             {
-                DisplayBannerNofitication("No Network.");
+                DisplayBannerNotification("No Network.");
             }
         }
 
@@ -270,13 +270,13 @@ namespace TelneRix.ViewModels
             await LoadLocalData();
         }
 
-        private void DisplayBannerNofitication(string bannerText)
+        private void DisplayBannerNotification(string bannerText)
         {
             ShowNotificationBanner = true;
             BannerText = bannerText;
         }
 
-        private async Task RemoveBannerNofitication()
+        private async Task RemoveBannerNotification()
         {
             // A fetch-failure banner stays until the next fetch clears the flag.
             if (_dataError)
@@ -291,7 +291,7 @@ namespace TelneRix.ViewModels
         private async Task AuthenticateUser()
         {
             IsBusy = true;
-            await RemoveBannerNofitication();
+            await RemoveBannerNotification();
 
             UserModel user;
             try
@@ -317,7 +317,7 @@ namespace TelneRix.ViewModels
                 }
                 catch (Exception)
                 {
-                    DisplayBannerNofitication("Failed to connect.");
+                    DisplayBannerNotification("Failed to connect.");
                 }
             }
 
@@ -327,7 +327,7 @@ namespace TelneRix.ViewModels
         private async Task GetData()
         {
             _dataError = false;
-            await RemoveBannerNofitication();
+            await RemoveBannerNotification();
 
             try
             {
@@ -337,7 +337,7 @@ namespace TelneRix.ViewModels
             catch (Exception)
             {
                 _dataError = true;
-                DisplayBannerNofitication("Failed to retrieve data.");
+                DisplayBannerNotification("Failed to retrieve data.");
             }
         }
 
