@@ -277,9 +277,7 @@ namespace mivara.net
 
             var response = await _httpClient.PostAsync(url, new FormUrlEncodedContent(postData), cancellationToken);
 
-            var result = await HandleResponse<TReturnType>(response);
-
-            return result;
+            return await HandleResponse<TReturnType>(response);
         }
 
         /// <summary>
@@ -294,9 +292,7 @@ namespace mivara.net
 
             var response = await _httpClient.PostAsync(url, new StringContent(json, Encoding.UTF8, "application/json"), cancellationToken);
 
-            var result = await HandleResponse<TReturnType>(response);
-
-            return result;
+            return await HandleResponse<TReturnType>(response);
         }
 
         /// <summary>
@@ -309,9 +305,7 @@ namespace mivara.net
 
             var response = await _httpClient.PutAsync(url, new FormUrlEncodedContent(postData), cancellationToken);
 
-            var result = await HandleResponse<TReturnType>(response);
-
-            return result;
+            return await HandleResponse<TReturnType>(response);
         }
 
         /// <summary>
@@ -326,9 +320,7 @@ namespace mivara.net
 
             var response = await _httpClient.PutAsync(url, new StringContent(json, Encoding.UTF8, "application/json"), cancellationToken);
 
-            var result = await HandleResponse<TReturnType>(response);
-
-            return result;
+            return await HandleResponse<TReturnType>(response);
         }
 
         /// <summary>
@@ -373,9 +365,7 @@ namespace mivara.net
 
             var response = await _httpClient.GetAsync(url, cancellationToken);
 
-            var result = await HandleResponse<TReturnType>(response);
-            
-            return result;
+            return await HandleResponse<TReturnType>(response);
         }
 
         internal async Task<TReturnType> Delete<TReturnType>(string method, string options = "", CancellationToken cancellationToken = new CancellationToken())
@@ -384,9 +374,7 @@ namespace mivara.net
 
             var response = await _httpClient.DeleteAsync(url, cancellationToken);
 
-            var result = await HandleResponse<TReturnType>(response);
-
-            return result;
+            return await HandleResponse<TReturnType>(response);
         }
         #endregion        
 
@@ -402,9 +390,7 @@ namespace mivara.net
 
             if (response.IsSuccessStatusCode)
             {
-                var deserializedResponse = JsonConvert.DeserializeObject<TReturnType>(responseString);
-
-                return deserializedResponse;
+                return JsonConvert.DeserializeObject<TReturnType>(responseString);
             }
 
             ErrorResponse err = null;
@@ -416,9 +402,7 @@ namespace mivara.net
             {
                 // Not JSON, such as an HTML error page: the body itself is the message
             }
-            var exception = new MobileException(response.StatusCode, err != null ? err.Message : responseString);
-
-            throw exception;
+            throw new MobileException(response.StatusCode, err != null ? err.Message : responseString);
         }
 
         internal static string CreateUrl(string method, string options = "")

@@ -23,7 +23,7 @@ namespace TelneRix.Services
             if (CrossConnectivity.Current.IsConnected)
             {
                 var requests = await MobileClient.GetAppointmentRequestsAsync(CancellationToken.None);
-                foreach (mivara.net.Models.AppointmentRequest appointmentRequest in requests)
+                foreach (AppointmentRequest appointmentRequest in requests)
                 {
                     AppointmentRequestModel appointmentRequestModel = new AppointmentRequestModel()
                     {
@@ -54,7 +54,7 @@ namespace TelneRix.Services
             }
 
             // The Id is not copied, so the remote record gets its own identity.
-            var appointmentRequest = new mivara.net.Models.AppointmentRequest()
+            var appointmentRequest = new AppointmentRequest()
             {
                 AppointmentRequestStatusId = appointmentRequestModel.AppointmentRequestStatusId,
                 RequestedDate = appointmentRequestModel.RequestedDate,

@@ -24,7 +24,7 @@ namespace TelneRix.Services
                 throw new Exception("No Network");
             }
 
-            System.Collections.Generic.ICollection<Notification> notifications = await MobileClient.GetUserNotificationsAsync();
+            ICollection<Notification> notifications = await MobileClient.GetUserNotificationsAsync();
             foreach (Notification notification in notifications)
             {
                 var notificationModel = new NotificationModel()
@@ -49,7 +49,7 @@ namespace TelneRix.Services
                 throw new Exception("No Network");
             }
 
-            System.Collections.Generic.ICollection<Notification> notifications = await MobileClient.GetEquipmentNotificationsAsync(externalEquipmentId);
+            ICollection<Notification> notifications = await MobileClient.GetEquipmentNotificationsAsync(externalEquipmentId);
             foreach (Notification notification in notifications)
             {
                 var notificationModel = new NotificationModel()
@@ -175,7 +175,7 @@ namespace TelneRix.Services
         {
             var success = await DeleteAsync(notificationModel);
             // Get all notifications to make sure we dont have more than 5 - this should never happen
-            var notifications = await GetLocalNotificationsAsync();
+            await GetLocalNotificationsAsync();
             return success;
         }
 

@@ -41,8 +41,7 @@ namespace TelneRix.Services
 
         public async Task<List<T>> GetAllAsync()
         {
-            var all = await SqLiteBaseService.SqLiteAsyncConnection.Table<T>().ToListAsync();
-            return all;
+            return await SqLiteBaseService.SqLiteAsyncConnection.Table<T>().ToListAsync();
         }
 
         public async Task<bool> CreateAsync(T obj)

@@ -247,8 +247,7 @@ namespace TelneRix.ViewModels
                 // The message is sent before the page is pushed so the notification view model
                 // already has its text when the page appears.
                 _messenger.Send(notification, "SelectedNotification");
-                var view = new NotificationView();
-                await App.Navigation.PushAsync(view);
+                await App.Navigation.PushAsync(new NotificationView());
                 LoadingPage = false;
             }
         }

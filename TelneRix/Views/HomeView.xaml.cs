@@ -39,8 +39,8 @@ namespace TelneRix.Views
             _worksheetView = new WorksheetView ();
 
             var DefaultPage = new NavigationPage(_worksheetView);
-            DefaultPage.BarTextColor = Xamarin.Forms.Color.FromHex("FFFFFF");
-            DefaultPage.BarBackgroundColor = Xamarin.Forms.Color.FromHex("E9A825");
+            DefaultPage.BarTextColor = Color.FromHex("FFFFFF");
+            DefaultPage.BarBackgroundColor = Color.FromHex("E9A825");
 
             Detail = DefaultPage;
 
@@ -70,8 +70,8 @@ namespace TelneRix.Views
                 {
                     newPage = new NavigationPage(PageSelection)
                     {
-                        BarTextColor = Xamarin.Forms.Color.FromHex("000000"),
-                        BarBackgroundColor = Xamarin.Forms.Color.FromHex("E9A825")
+                        BarTextColor = Color.FromHex("000000"),
+                        BarBackgroundColor = Color.FromHex("E9A825")
                     };
 
                     pages.Add(menuType, newPage);
@@ -86,9 +86,7 @@ namespace TelneRix.Views
 
         async void LoadLoginPage()
         {
-            var loginView = new LoginView();
-
-            await App.Navigation.PushModalAsync(loginView);
+            await App.Navigation.PushModalAsync(new LoginView());
 
         }
 
@@ -116,10 +114,7 @@ namespace TelneRix.Views
             {
                 case MenuType.Worksheet: {
                     if (_worksheetView == null)
-                        _worksheetView = new WorksheetView 
-                    { 
-                    
-                    };
+                        _worksheetView = new WorksheetView();
                         PageSelection = _worksheetView;
                         break;
                     }
